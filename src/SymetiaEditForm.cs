@@ -453,7 +453,7 @@ namespace Symetia
                 LF.lfWeight = 400;
                 cell_modif = false;
             }
-            grid.Rows[irow].HeaderCell.Style.Font = Font.FromLogFont(LF);
+            grid.Rows[irow].HeaderCell.Style.Font = new Font(font, LF.lfWeight == 600 ? FontStyle.Bold : FontStyle.Regular);
         }
 
         private void grid_CellEnter(object sender, DataGridViewCellEventArgs e)
