@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.IO;
@@ -257,23 +258,40 @@ namespace Symetia
         }
 
         /// <summary>
-        /// Saved widths first, then the saved order, set from the lowest index up so that each
-        /// column lands where it was.
+        /// Saved widths first, then the saved order: each saved column goes to its saved position,
+        /// from the lowest up, and the columns are then moved to the end one by one in that order.
+        /// Mono's grid sorts the columns by DisplayIndex, a tie keeping the collection order, so it
+        /// moves a column only to an index past the last one, which .NET refuses.
         /// </summary>
         public void Apply(SymetiaControl control)
         {
             DataGridView grid = control.grid;
-            DataRow[] ordered = tblFields.Select("gridDisplayIndex >= 0", "gridDisplayIndex");
             foreach (DataGridViewColumn col in grid.Columns)
             {
                 int width = (int)getFieldRow(col.DataPropertyName)["gridWidth"];
                 if (width > 0) col.Width = width;
             }
-            foreach (DataRow row in ordered)
+            List<DataGridViewColumn> order = new List<DataGridViewColumn>();
+            foreach (DataGridViewColumn col in grid.Columns)
+                order.Add(col);
+            order.Sort((a, b) => a.DisplayIndex.CompareTo(b.DisplayIndex));
+            foreach (DataRow row in tblFields.Select("gridDisplayIndex >= 0", "gridDisplayIndex"))
             {
-                foreach (DataGridViewColumn col in grid.Columns)
-                    if (col.DataPropertyName == row["fieldName"].ToString())
-                        col.DisplayIndex = (int)row["gridDisplayIndex"];
+                DataGridViewColumn col = order.Find(c => c.DataPropertyName == row["fieldName"].ToString());
+                if (col == null) continue;
+                order.Remove(col);
+                order.Insert(Math.Min((int)row["gridDisplayIndex"], order.Count), col);
+            }
+            foreach (DataGridViewColumn col in order)
+            {
+                try
+                {
+                    col.DisplayIndex = grid.Columns.Count;
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    col.DisplayIndex = grid.Columns.Count - 1;
+                }
             }
             Color colorA = getGridAlternateColor();
             if (colorA != Color.White)

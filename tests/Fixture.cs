@@ -93,14 +93,16 @@ namespace Symetia.Tests
     }
 
     /// <summary>
-    /// Answers the modal windows a test opens: each step gets the next one, run from the message
-    /// loop so that it may open another. A window no step is left for is closed, so no test waits.
+    /// Answers the modal windows a test opens: each time another window comes on top, the next
+    /// step gets it, run from the message loop so that it may open another. A window no step is
+    /// left for is closed, so no test waits.
     /// </summary>
     public class Dialogs : IDisposable
     {
         public List<string> Messages = new List<string>();
         private Queue<Action<Form>> steps;
-        private HashSet<Form> handled = new HashSet<Form>();
+        private List<Form> seen = new List<Form>();
+        private Form current = null;
         private Timer timer = new Timer();
 
         public Dialogs(params Action<Form>[] steps)
@@ -113,9 +115,10 @@ namespace Symetia.Tests
 
         private void Tick(object sender, EventArgs e)
         {
-            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-            if (top == null || handled.Contains(top)) return;
-            handled.Add(top);
+            seen.AddRange(Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !seen.Contains(f)).ToList());
+            Form top = seen.LastOrDefault(f => !f.IsDisposed && f.Visible);
+            if (top == null || top == current) return;
+            current = top;
             string message = Message(top);
             if (message != null) Messages.Add(message);
             Action<Form> step = steps.Count > 0 ? steps.Dequeue() : (f => f.Close());
