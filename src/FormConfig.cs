@@ -31,9 +31,9 @@ namespace Symetia
             }
         }        
         /// <summary>
-        /// Uses the caller's connection, which must already be open. GROUP BY is added only
-        /// together with a WHERE condition, so without a condition repeated values appear in the
-        /// list. Failures are shown in a message box and leave the items added so far.
+        /// Uses the caller's connection, which must already be open. GROUP BY is added with or
+        /// without a WHERE condition, so each value appears once in the list. Failures are shown
+        /// in a message box and leave the items added so far.
         /// </summary>
         private void CmpCombo(OleDbConnection cn, string NumeTabela, string NumeCmp, DataGridViewComboBoxCell cmb, string Where)
         {
@@ -41,7 +41,8 @@ namespace Symetia
             {
                 string myquery = "SELECT " + NumeCmp + " FROM " + NumeTabela;
                 if (!string.IsNullOrEmpty(Where))
-                    myquery = myquery + " Where " + Where + " GROUP BY " + NumeCmp + ";";
+                    myquery = myquery + " Where " + Where;
+                myquery = myquery + " GROUP BY " + NumeCmp + ";";
                 OleDbDataAdapter myadapter = new OleDbDataAdapter(myquery, cn);
                 DataSet lds = new DataSet("ds");
                 myadapter.Fill(lds, NumeTabela);

@@ -181,8 +181,9 @@ namespace Symetia
         }
 
         /// <summary>
-        /// Returns the key values in the order the key fields appear in the grid. Key fields that
-        /// have no grid row stay null, and the loop stops once every key column has been matched.
+        /// Returns the key values in the order of tbl.PrimaryKey, whatever order the key fields
+        /// have in the grid. Key fields that have no grid row stay null, and the loop stops once
+        /// every key column has been matched.
         /// </summary>
         private object[] GetPrimayKeyValueFromGrid()
         {
@@ -197,7 +198,7 @@ namespace Symetia
                 {
                     if (field == c.ColumnName)
                     {
-                        pkey[num] = val;
+                        pkey[Array.IndexOf(tbl.PrimaryKey, c)] = val;
                         num++;
                     }
                 }

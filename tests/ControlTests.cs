@@ -36,6 +36,22 @@ namespace Symetia.Tests
         }
 
         [Fact]
+        public void InitWithConditionAndTableWithoutKey()
+        {
+            using (Fixture fx = new Fixture())
+            {
+                Assert.Equal(2, fx.Open("Persons", "[DeptId] = 1").grid.Rows.Count);
+                fx.Form.Dispose();
+                using (Dialogs d = new Dialogs())
+                {
+                    fx.Open("Notes");
+                    Assert.Equal(new[] { "Table Notes primary key missing" }, d.Messages);
+                }
+                Assert.Null(fx.Control.grid.DataSource);
+            }
+        }
+
+        [Fact]
         public void AddStoresRowAndSelectsIt()
         {
             using (Fixture fx = new Fixture())

@@ -21,6 +21,14 @@ namespace Symetia.Tests
         public Form Form;
         public SymetiaControl Control;
 
+        public static List<Exception> Errors = new List<Exception>();
+
+        static Fixture()
+        {
+            // An exception in a handler is kept for the test to see, not shown in a dialog.
+            Application.ThreadException += (s, e) => Errors.Add(e.Exception);
+        }
+
         public Fixture()
         {
             Directory.CreateDirectory(Folder);
@@ -30,7 +38,7 @@ namespace Symetia.Tests
                 "CREATE TABLE Cities (Code TEXT PRIMARY KEY, Name TEXT)",
                 "CREATE TABLE Notes (Text TEXT)",
                 "INSERT INTO Cities VALUES ('CJ', 'Cluj-Napoca'), ('B', 'Bucharest'), ('IS', 'Iasi')",
-                "INSERT INTO Persons VALUES (2, 1, 'Maria', '2920720334455', '1992-07-20 00:00:00', 3900.25, 4.9, 'IS', 0, NULL)",
+                "INSERT INTO Persons VALUES (2, 3, 'Maria', '2920720334455', '1992-07-20 00:00:00', 3900.25, 4.9, 'IS', 0, NULL)",
                 "INSERT INTO Persons VALUES (1, 2, 'Ion', NULL, NULL, NULL, NULL, 'CJ', NULL, NULL)",
                 "INSERT INTO Persons VALUES (1, 1, 'Ana', '2850101123456', '1985-01-01 00:00:00', 4500.5, 4.5, 'CJ', 1, NULL)");
         }
@@ -89,6 +97,10 @@ namespace Symetia.Tests
                 Form.Dispose();
             Environment.CurrentDirectory = Path.GetTempPath();
             Directory.Delete(Folder, true);
+            Exception[] errors = Errors.ToArray();
+            Errors.Clear();
+            if (errors.Length > 0)
+                throw new AggregateException(errors);
         }
     }
 
@@ -103,6 +115,7 @@ namespace Symetia.Tests
         private Queue<Action<Form>> steps;
         private List<Form> seen = new List<Form>();
         private Form current = null;
+        private int idle = 0;
         private Timer timer = new Timer();
 
         public Dialogs(params Action<Form>[] steps)
@@ -117,8 +130,10 @@ namespace Symetia.Tests
         {
             seen.AddRange(Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !seen.Contains(f)).ToList());
             Form top = seen.LastOrDefault(f => !f.IsDisposed && f.Visible);
-            if (top == null || top == current) return;
+            // A window left on top for three seconds after its step is given the next one.
+            if (top == null || (top == current && ++idle < 30)) return;
             current = top;
+            idle = 0;
             string message = Message(top);
             if (message != null) Messages.Add(message);
             Action<Form> step = steps.Count > 0 ? steps.Dequeue() : (f => f.Close());

@@ -7,8 +7,25 @@ using System.Windows.Forms;
 
 namespace ComponentFactory.Krypton.Toolkit
 {
+    /// <summary>
+    /// While one of its buttons is clicked, DialogResult holds the button's result, and a Click
+    /// handler that sets it back to None keeps the dialog open.
+    /// </summary>
     public class KryptonForm : Form
     {
+        internal DialogResult? clickResult = null;
+
+        public new DialogResult DialogResult
+        {
+            get { return clickResult ?? base.DialogResult; }
+            set
+            {
+                if (clickResult.HasValue)
+                    clickResult = value;
+                else
+                    base.DialogResult = value;
+            }
+        }
     }
 
     public class KryptonManager : Component
@@ -57,6 +74,35 @@ namespace ComponentFactory.Krypton.Toolkit
         }
 
         public ContentValues Values { get; private set; }
+
+        /// <summary>
+        /// The form's result is set after the Click handlers, not before them: mono's form closes
+        /// as soon as its result is set, so a handler could not keep the dialog open.
+        /// </summary>
+        protected override void OnClick(EventArgs e)
+        {
+            KryptonForm form = FindForm() as KryptonForm;
+            DialogResult result = DialogResult;
+            if (form == null || result == DialogResult.None)
+            {
+                base.OnClick(e);
+                return;
+            }
+            form.clickResult = result;
+            DialogResult = DialogResult.None;
+            try
+            {
+                base.OnClick(e);
+            }
+            finally
+            {
+                DialogResult = result;
+                result = form.clickResult.Value;
+                form.clickResult = null;
+            }
+            if (result != DialogResult.None)
+                form.DialogResult = result;
+        }
     }
 
     public class KryptonLabel : Label
