@@ -11,7 +11,10 @@ namespace Symetia
     {
         public override void InitializeEditingControl(int rowIndex, object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle)
         {
-            base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
+            // Mono's text box cell would put a text box in place of the date picker; on .NET the
+            // base puts the date picker in the grid's editing panel.
+            if (Type.GetType("Mono.Runtime") == null)
+                base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
             CalendarEditingControl ctl = DataGridView.EditingControl as CalendarEditingControl;
             if (this.Value is DateTime)
                 ctl.Value = (DateTime)this.Value;
@@ -101,7 +104,9 @@ namespace Symetia
         {
             // Tells the grid the cell is dirty, so the picked date is committed to the cell.
             valueChanged = true;
-            EditingControlDataGridView.NotifyCurrentCellDirty(true);
+            // Mono hands the grid over only after the cell has set the starting date.
+            if (EditingControlDataGridView != null)
+                EditingControlDataGridView.NotifyCurrentCellDirty(true);
             base.OnValueChanged(eventargs);
         }
     }

@@ -171,6 +171,8 @@ namespace Symetia
                             else
                             {
                                 DataGridViewImageCell cell = new DataGridViewImageCell();
+                                // The image is made from the stored bytes, which stay the value.
+                                cell.ValueType = t;
                                 grid.Rows[irow].Cells[0] = cell;
                                 grid.Rows[irow].Cells[0].Value = dr[i];
                             }

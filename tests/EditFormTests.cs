@@ -117,5 +117,149 @@ namespace Symetia.Tests
                 Assert.Equal("Ana", fx.Query("SELECT Name FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0][0]);
             }
         }
+    
+        [Fact]
+        public void FieldLayoutFollowsSettings()
+        {
+            using (Fixture fx = new Fixture())
+            {
+                Configure(fx, c =>
+                {
+                    c.getFieldRow("Name")["formHeaderText"] = "Full name";
+                    c.getFieldRow("CNP")["formVisible"] = false;
+                    c.getFieldRow("PersonNo")["formEditable"] = false;
+                    DataRow field = c.getFieldRow("Salary");
+                    field["formAlign"] = "MiddleRight";
+                    field["formCellWrap"] = true;
+                    field["formCellHeight"] = 40;
+                    field["formColor"] = -256;
+                    c.getFieldRow("City")["formInfo"] = "Where the person lives";
+                });
+                DataGridViewRow name = null, cnp = null, personNo = null, salary = null;
+                string info = null;
+                Edit(fx, 0, f =>
+                {
+                    DataGridView grid = Dialogs.Find<DataGridView>(f, "grid");
+                    name = Row(grid, "Name");
+                    cnp = Row(grid, "CNP");
+                    personNo = Row(grid, "PersonNo");
+                    salary = Row(grid, "Salary");
+                    grid.CurrentCell = Row(grid, "City").Cells[0];
+                    info = Dialogs.Find<RichTextBox>(f, "krtbInfo").Text;
+                    Dialogs.Press(f, "Cancel");
+                });
+                Assert.Equal("Full name", name.HeaderCell.Value);
+                Assert.Null(cnp);
+                Assert.True(personNo.ReadOnly);
+                Assert.Equal(SystemColors.ControlLight, personNo.DefaultCellStyle.BackColor);
+                Assert.Equal(DataGridViewContentAlignment.MiddleRight, salary.DefaultCellStyle.Alignment);
+                Assert.Equal(DataGridViewTriState.True, salary.DefaultCellStyle.WrapMode);
+                Assert.Equal(40, salary.Height);
+                Assert.Equal(-256, salary.DefaultCellStyle.BackColor.ToArgb());
+                Assert.Equal("City\nWhere the person lives", info.Trim());
+            }
+        }
+
+        [Fact]
+        public void DisplayFormatsByType()
+        {
+            using (Fixture fx = new Fixture())
+            {
+                string[] formats = { "DeptId", "000", "PersonNo", "00", "BirthDate", "dd.MM.yyyy", "Salary", "0.00", "Rating", "0.0", "CNP", "0:# ###### ######", "Name", "x" };
+                Configure(fx, c =>
+                {
+                    for (int i = 0; i < formats.Length; i += 2)
+                        c.getFieldRow(formats[i])["formFormat"] = formats[i + 1];
+                });
+                string[] shown = null, empty = null;
+                Func<Form, string[]> read = f => Dialogs.Find<DataGridView>(f, "grid").Rows.Cast<DataGridViewRow>()
+                    .Take(7).Select(r => (string)r.Cells[0].FormattedValue).ToArray();
+                Edit(fx, 0, f => { shown = read(f); Dialogs.Press(f, "Cancel"); });
+                Edit(fx, 1, f => { empty = read(f); Dialogs.Press(f, "Cancel"); });
+                Assert.Equal(new[] { "001", "01", "Ana", "2 850101 123456", "01.01.1985", "4500.50", "4.5" }, shown);
+                Assert.Equal(new[] { "001", "02", "Ion", "", "", "", "" }, empty);
+            }
+        }
+
+        [Fact]
+        public void FieldEditorsFollowSettings()
+        {
+            using (Fixture fx = new Fixture())
+            {
+                Bitmap photo = new Bitmap(2, 2);
+                System.IO.MemoryStream png = new System.IO.MemoryStream();
+                photo.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                fx.Execute("UPDATE Persons SET Photo = X'" + BitConverter.ToString(png.ToArray()).Replace("-", "") + "' WHERE DeptId = 1 AND PersonNo = 1");
+                Configure(fx, c =>
+                {
+                    c.getFieldRow("City")["formControl"] = "Combo";
+                    c.getFieldRow("City")["formComboSQL"] = "SELECT Code, Name FROM Cities";
+                    c.getFieldRow("BirthDate")["formControl"] = "Calendar";
+                    c.getFieldRow("Active")["formControl"] = "Checkbox";
+                });
+                Type[] types = null;
+                Edit(fx, 0, f =>
+                {
+                    DataGridView grid = Dialogs.Find<DataGridView>(f, "grid");
+                    types = new[] { "City", "BirthDate", "Active", "Photo", "Name" }.Select(n => Row(grid, n).Cells[0].GetType()).ToArray();
+                    grid.CurrentCell = Row(grid, "BirthDate").Cells[0];
+                    grid.BeginEdit(true);
+                    ((DateTimePicker)grid.EditingControl).Value = new DateTime(2003, 4, 5);
+                    grid.EndEdit();
+                    grid.CurrentCell = Row(grid, "CNP").Cells[0];
+                    typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(grid, new object[] { new KeyEventArgs(Keys.Back) });
+                    Dialogs.Find<Button>(f, "ok").PerformClick();
+                });
+                Assert.Equal(new[] { typeof(DataGridViewMultiColumnComboCell), typeof(CalendarCell), typeof(ComponentFactory.Krypton.Toolkit.KryptonDataGridViewCheckBoxCell), typeof(DataGridViewImageCell), typeof(DataGridViewTextBoxCell) }, types);
+                Assert.Equal(new object[] { "2003-04-05 00:00:00", DBNull.Value }, fx.Query("SELECT BirthDate || '', CNP FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0]);
+            }
+        }
+
+        [Fact]
+        public void DesignModeSavesDialogLayoutAndRunModeDoesNot()
+        {
+            using (Fixture fx = new Fixture())
+            {
+                fx.Open();
+                Size size = Size.Empty;
+                Edit(fx, 0, f =>
+                {
+                    DataGridView grid = Dialogs.Find<DataGridView>(f, "grid");
+                    f.Size = new Size(620, 640);
+                    Dialogs.Find<ComponentFactory.Krypton.Toolkit.KryptonSplitContainer>(f, "splitGridInfo").SplitterDistance = 300;
+                    grid.RowHeadersWidth = 150;
+                    DataGridViewRow first = grid.Rows[0];
+                    grid.CurrentCell = first.Cells[0];
+                    grid.Rows.RemoveAt(0);
+                    grid.Rows.Insert(1, first);
+                    grid.Rows[0].Height = 40;
+                    size = f.Size;
+                    Dialogs.Find<Button>(f, "ok").PerformClick();
+                });
+                int distance = 0, headerWidth = 0, height = 0;
+                string[] order = null;
+                Size reopened = Size.Empty;
+                fx.Control.SetMode(false);
+                Edit(fx, 0, f =>
+                {
+                    DataGridView grid = Dialogs.Find<DataGridView>(f, "grid");
+                    reopened = f.Size;
+                    distance = Dialogs.Find<ComponentFactory.Krypton.Toolkit.KryptonSplitContainer>(f, "splitGridInfo").SplitterDistance;
+                    headerWidth = grid.RowHeadersWidth;
+                    order = grid.Rows.Cast<DataGridViewRow>().Take(2).Select(r => (string)r.HeaderCell.Tag).ToArray();
+                    height = grid.Rows[0].Height;
+                    f.Size = new Size(700, 700);
+                    Dialogs.Find<Button>(f, "ok").PerformClick();
+                });
+                Assert.Empty(Fixture.Errors);
+                Assert.Equal(size, reopened);
+                Assert.Equal(300, distance);
+                Assert.Equal(150, headerWidth);
+                Assert.Equal(new[] { "PersonNo", "DeptId" }, order);
+                Assert.Equal(40, height);
+                Assert.Equal(size, new Config("Persons").getFormSize());
+            }
+        }
     }
 }

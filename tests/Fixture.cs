@@ -137,7 +137,17 @@ namespace Symetia.Tests
             string message = Message(top);
             if (message != null) Messages.Add(message);
             Action<Form> step = steps.Count > 0 ? steps.Dequeue() : (f => f.Close());
-            top.BeginInvoke(step, top);
+            top.BeginInvoke((Action)(() =>
+            {
+                try
+                {
+                    step(top);
+                }
+                catch (Exception ex)
+                {
+                    Fixture.Errors.Add(ex);
+                }
+            }));
         }
 
         public static string Message(Form f)
