@@ -78,8 +78,14 @@ namespace Symetia
             return tblGridForm;
         }
 
+        /// <summary>
+        /// A row the Config dialog still edits is ended first, so its changes are saved too.
+        /// </summary>
         public void UpdateAll()
         {
+            foreach (DataTable tbl in ds.Tables)
+                foreach (DataRow row in tbl.Rows)
+                    row.EndEdit();
             ds.WriteXml(FileName, XmlWriteMode.WriteSchema);
         }
 
