@@ -14,7 +14,6 @@ namespace Symetia
     /// </summary>
     public class Config
     {
-        private string TableName = String.Empty;
         private string FileName = String.Empty;
         private DataSet ds = new DataSet("Config");
         private DataTable tblFields = null;
@@ -22,7 +21,6 @@ namespace Symetia
 
         public Config(string TableName)
         {
-            this.TableName = TableName;
             FileName = TableName + ".config.xml";
 
             tblFields = ds.Tables.Add("Fields");

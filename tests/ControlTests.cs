@@ -7,12 +7,12 @@ namespace Symetia.Tests
 {
     public class ControlTests
     {
-        public static void Set(DataGridView grid, string field, object value)
+        internal static void Set(DataGridView grid, string field, object value)
         {
             grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.HeaderCell.Tag == field).Cells[0].Value = value;
         }
 
-        public static Action<Form> Fill(params object[] fieldsAndValues)
+        internal static Action<Form> Fill(params object[] fieldsAndValues)
         {
             return f =>
             {

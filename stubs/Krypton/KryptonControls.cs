@@ -97,7 +97,7 @@ namespace ComponentFactory.Krypton.Toolkit
             finally
             {
                 DialogResult = result;
-                result = form.clickResult.Value;
+                result = (DialogResult)form.clickResult;
                 form.clickResult = null;
             }
             if (result != DialogResult.None)

@@ -76,8 +76,9 @@ namespace System.Data.OleDb
 
         /// <summary>
         /// Jet's "DELETE * FROM" becomes SQLite's "DELETE FROM"; the rest of the text goes through
-        /// as it is. SQLite keeps one transaction per connection, so the command runs inside the
-        /// open one without naming it.
+        /// as it is. The parameters keep their order and names: "?" marks take them by position,
+        /// named marks by name. SQLite keeps one transaction per connection, so the command runs
+        /// inside the open one without naming it.
         /// </summary>
         private SqliteCommand ToSqlite()
         {
