@@ -244,6 +244,10 @@ namespace Symetia
         {
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
             DataGridViewMultiColumnComboEditingControl cntrl = this.DataGridView.EditingControl as DataGridViewMultiColumnComboEditingControl;
+            // Under mono the edit ends inside the base call when the form's binding context is made
+            // there; the next click or F2 begins it again.
+            if (cntrl == null)
+                return;
             cntrl.valuesTbl = valuesTbl;
             cntrl.joinFieldName = joinFieldName;
             cntrl.ownerCell = this;
@@ -254,6 +258,9 @@ namespace Symetia
                 cntrl.DrawMode = DrawMode.Normal;
             else
                 cntrl.DrawMode = DrawMode.OwnerDrawFixed;
+            // A lookup bound through DataSource opens on the cell's value, which mono's base does not select.
+            if (this.DataSource != null)
+                cntrl.SelectedValue = initialFormattedValue;
         }
     }
 

@@ -39,6 +39,9 @@ namespace Symetia
         public SymetiaEditForm(DataRow dr, OleDbDataAdapter ad, Config config, DlgMode dlgMode, bool isDesign)
         {
             InitializeComponent();
+            // Made before any edit: under mono a context first asked for by a combo cell during an
+            // edit binds the grid again, which ends that edit and can write the half-bound list.
+            this.BindingContext = new BindingContext();
             this.dr = dr;
             tbl = dr.Table;
             this.ad = ad;

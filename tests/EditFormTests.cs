@@ -193,15 +193,21 @@ namespace Symetia.Tests
                 Configure(fx, c =>
                 {
                     c.getFieldRow("City")["formControl"] = "Combo";
-                    c.getFieldRow("City")["formComboSQL"] = "SELECT Code, Name FROM Cities";
+                    c.getFieldRow("City")["formComboSQL"] = "SELECT Code, Name FROM Cities ORDER BY Name";
                     c.getFieldRow("BirthDate")["formControl"] = "Calendar";
                     c.getFieldRow("Active")["formControl"] = "Checkbox";
                 });
                 Type[] types = null;
+                object city = null;
                 Edit(fx, 0, f =>
                 {
                     DataGridView grid = Dialogs.Find<DataGridView>(f, "grid");
                     types = new[] { "City", "BirthDate", "Active", "Photo", "Name" }.Select(n => Row(grid, n).Cells[0].GetType()).ToArray();
+                    // The first edit in a fresh dialog, as a click begins it.
+                    grid.CurrentCell = Row(grid, "City").Cells[0];
+                    grid.BeginEdit(true);
+                    city = ((ComboBox)grid.EditingControl).SelectedValue;
+                    grid.EndEdit();
                     grid.CurrentCell = Row(grid, "BirthDate").Cells[0];
                     grid.BeginEdit(true);
                     ((DateTimePicker)grid.EditingControl).Value = new DateTime(2003, 4, 5);
@@ -212,7 +218,8 @@ namespace Symetia.Tests
                     Dialogs.Find<Button>(f, "ok").PerformClick();
                 });
                 Assert.Equal(new[] { typeof(DataGridViewMultiColumnComboCell), typeof(CalendarCell), typeof(ComponentFactory.Krypton.Toolkit.KryptonDataGridViewCheckBoxCell), typeof(DataGridViewImageCell), typeof(DataGridViewTextBoxCell) }, types);
-                Assert.Equal(new object[] { "2003-04-05 00:00:00", DBNull.Value }, fx.Query("SELECT BirthDate || '', CNP FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0]);
+                Assert.Equal("CJ", city);
+                Assert.Equal(new object[] { "2003-04-05 00:00:00", DBNull.Value, "CJ" }, fx.Query("SELECT BirthDate || '', CNP, City FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0]);
             }
         }
 
