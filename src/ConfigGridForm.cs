@@ -60,6 +60,7 @@ namespace Symetia
             // The colour helper is standalone, and nothing it picks is read back here.
             ConfigGridColorForm f = new ConfigGridColorForm();
             f.ShowDialog();
+            f.Dispose();
         }
 
         private KryptonPanel pnlForm;

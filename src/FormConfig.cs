@@ -48,10 +48,13 @@ namespace Symetia
                 myadapter.Fill(lds, NumeTabela);
                 foreach (DataRow dr in lds.Tables[0].Rows)
                 {
-                    cmb.Items.Add(dr[NumeCmp].ToString().TrimEnd());
+                    if (dr[NumeCmp] is string || dr[NumeCmp] == DBNull.Value)
+                        cmb.Items.Add(dr[NumeCmp].ToString().TrimEnd());
+                    else
+                        cmb.Items.Add(dr[NumeCmp]);
                 }
-                // The value type follows the first result column even though the items were added
-                // as trimmed strings.
+                // The value type follows the first result column, and the items keep its type,
+                // so numbers and dates match the cell values; text is trimmed and NULL is empty.
                 cmb.ValueType = lds.Tables[0].Columns[0].DataType;
             }
             catch (Exception e)
@@ -172,13 +175,9 @@ namespace Symetia
             try
             {
                 string joinValue = this.Value.ToString();
-                string filter = string.Empty;
-                if (valuesTbl.Columns[0].DataType.FullName == "System.String")
-                    filter = "[" + joinFieldName + "]='" + joinValue + "'";
-                else
-                    filter = "[" + joinFieldName + "]=" + joinValue;
-
-                DataRow[] drs = valuesTbl.Select(filter);
+                // Rows are matched on the key's text, so quotes, dates and numbers in any culture
+                // need no filter syntax.
+                DataRow[] drs = Array.FindAll(valuesTbl.Select(), r => r[joinFieldName].ToString() == joinValue);
 
                 if (drs == null)
                     return;
@@ -298,13 +297,7 @@ namespace Symetia
             {
                 object item2 = item;
                 string itemText = this.GetItemText(item2);
-                string filter = string.Empty;
-                
-                if (valuesTbl.Columns[0].DataType.FullName == "System.String")
-                    filter = "[" + joinFieldName + "]='" + itemText + "'";
-                else
-                    filter = "[" + joinFieldName + "]=" + itemText;
-                DataRow[] drs = valuesTbl.Select(filter);
+                DataRow[] drs = Array.FindAll(valuesTbl.Select(), r => r[joinFieldName].ToString() == itemText);
                 if (drs.Length > 0)
                 {                    
 
@@ -351,7 +344,7 @@ namespace Symetia
             e.Graphics.FillRectangle(rowBackground, rect);
 
             // Columns are drawn only in the open list; the closed box draws its text alone. Every
-            // item must match a lookup row, since drs[0] is read without checking.
+            // item comes from a lookup row and matches it on the key's text.
             if (this.DroppedDown && this.Margin.Top != rect.Top)
             {
                 int crtX = rect.Left;
@@ -360,12 +353,7 @@ namespace Symetia
                 int alignColumnSize = lineWidth + 1;
                 int nextSize = 10;
 
-                string filter = string.Empty;
-                if (valuesTbl.Columns[0].DataType.FullName == "System.String")
-                    filter = "[" + filterField + "]='" + itemText + "'";
-                else
-                    filter = "[" + filterField + "]=" + itemText;
-                DataRow[] drs = valuesTbl.Select(filter);
+                DataRow[] drs = Array.FindAll(valuesTbl.Select(), r => r[filterField].ToString() == itemText);
 
                 //back
                 SolidBrush selectedRowBackground = new SolidBrush(SystemColors.Highlight);
@@ -394,9 +382,11 @@ namespace Symetia
                         {
                             Point p1 = new Point(rect.Left + crtX + alignColumnSize, rect.Top);
                             Point p2 = new Point(rect.Left + crtX + alignColumnSize, rect.Bottom);
-                            e.Graphics.DrawLine(new Pen(alignBackground), p1, p2);
+                            using (Pen pen = new Pen(alignBackground))
+                                e.Graphics.DrawLine(pen, p1, p2);
                             crtX++;
                         }
+                        alignBackground.Dispose();
                     }
                     else
                         isAlignCol = true;
@@ -407,6 +397,7 @@ namespace Symetia
                         SolidBrush rowBackground2 = new SolidBrush(SystemColors.HighlightText);
                         e.Graphics.FillRectangle(selectedRowBackground, crtX + alignColumnSize, rect.Y, fixedAlignColumnSize, fontSize.Height);
                         e.Graphics.DrawString(text, font, rowBackground2, line);
+                        rowBackground2.Dispose();
                     }
                     else
                     {
@@ -417,9 +408,12 @@ namespace Symetia
                     }
                     crtX += fixedAlignColumnSize + nextSize;
                 }
+                selectedRowBackground.Dispose();
             }
             else
                 e.Graphics.DrawString(this.Text, font, brush, rect);
+            brush.Dispose();
+            rowBackground.Dispose();
         }
         /// <summary>
         /// Returns true for even numbers: 3 / 2.0 = 1.5 has a fractional part, so 3 is odd.

@@ -238,8 +238,8 @@ namespace Symetia
             ad.UpdateCommand = bld.GetUpdateCommand();
 
             grid.DataSource = tbl;
-            // The view is sorted by the key columns in key order. DefaultView.Find in the add
-            // handler depends on this, because Find takes values in sort-column order.
+            // The view starts sorted by the key columns in key order; a click on a column header
+            // sorts it again by that column.
             tbl.DefaultView.Sort = Sort;
             grid.AutoGenerateColumns = false;            
                     
@@ -332,17 +332,21 @@ namespace Symetia
             if (f.ShowDialog() == DialogResult.OK)
             {
                 // The key values come from the row the dialog filled. They are used to find and
-                // select the new row in the sorted view.
+                // select the new row in the view, whatever column the view is sorted by.
                 Object[] pk = Helper.GetPrimayKeyValueFromDataRow(tbl, dr);
-                // Find returns -1 when the view has no row with that key, and then nothing is
+                DataRow found = tbl.Rows.Find(pk);
+                // index stays -1 when the view has no row with that key, and then nothing is
                 // selected.
-                int index = tbl.DefaultView.Find(pk);
+                int index = -1;
+                for (int i = 0; i < tbl.DefaultView.Count; i++)
+                    if (tbl.DefaultView[i].Row == found) index = i;
                 if (index != -1)
                 {
                     grid.ClearSelection();
                     grid.Rows[index].Selected = true;
                 }
             }
+            f.Dispose();
         }
 
         private void mnuEditRecord_Click(object sender, EventArgs e)
@@ -353,6 +357,7 @@ namespace Symetia
             DataRowView drv = (DataRowView)grid.SelectedRows[0].DataBoundItem;
             SymetiaEditForm f = new SymetiaEditForm(drv.Row, ad, config, DlgMode.Edit, isDesign);
             f.ShowDialog();
+            f.Dispose();
         }
 
         private void grid_MouseDoubleClick(object sender, MouseEventArgs e)
@@ -384,11 +389,12 @@ namespace Symetia
             OleDbCommand cmd = GetDeleteCommand(drw.Row);
             cmd.Connection = ad.SelectCommand.Connection;
             cmd.Transaction = Transaction;
-            tbl.Rows.Remove(drw.Row);
             try
             {
                 cmd.ExecuteNonQuery();
                 Transaction.Commit();              
+                // The row leaves the grid only once the database has deleted it.
+                tbl.Rows.Remove(drw.Row);
             }
             catch (Exception err)
             {
@@ -430,6 +436,7 @@ namespace Symetia
                 config.Apply(this);
                 isApplyConfig = false;
             }
+            f.Dispose();
         }
 
 

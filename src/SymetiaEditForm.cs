@@ -187,12 +187,12 @@ namespace Symetia
 
         /// <summary>
         /// Returns the key values in the order of tbl.PrimaryKey, whatever order the key fields
-        /// have in the grid. Key fields that have no grid row stay null, and the loop stops once
-        /// every key column has been matched.
+        /// have in the grid. Key fields that have no grid row keep the row's value, and the loop
+        /// stops once every key column has been matched.
         /// </summary>
         private object[] GetPrimayKeyValueFromGrid()
         {
-            object[] pkey = new object[tbl.PrimaryKey.Length];
+            object[] pkey = Helper.GetPrimayKeyValueFromDataRow(tbl, dr);
             int num = 0;
 
             for (int i = 0; i < grid.Rows.Count; i++)
@@ -214,6 +214,26 @@ namespace Symetia
         }
 
         /// <summary>
+        /// Key text that does not convert to the key column's type matches no row; OK then
+        /// reports the value as invalid.
+        /// </summary>
+        private DataRow FindByKey(object[] pkey)
+        {
+            try
+            {
+                return tbl.Rows.Find(pkey);
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
+            catch (OverflowException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Returns false at the first problem found. A duplicate key is checked before required
         /// fields.
         /// </summary>
@@ -226,7 +246,7 @@ namespace Symetia
             // search with pkey in dataset if not executed from design
             if (dlgMode == DlgMode.Add)
             {
-                DataRow findrow = tbl.Rows.Find(pkey);
+                DataRow findrow = FindByKey(pkey);
                 if (findrow != null)
                 {
                     string[] formFieldNames = Helper.GetPrimayKeyDisplayedNames(tbl, config);
@@ -235,16 +255,17 @@ namespace Symetia
                 }
             }
 
-            // When editing, the duplicate search runs only if the key changed. With an unchanged
-            // key, Find would return the row being edited.
+            // When editing, the duplicate search runs only if the key changed. A key typed again
+            // as text differs from the stored value, so Find may return the row being edited,
+            // which is no duplicate.
             if (dlgMode == DlgMode.Edit)
             {
                 // get new changed primary key values from grid
                 object[] oldkey = Helper.GetPrimayKeyValueFromDataRow(tbl, dr);
                 if (!Helper.Equals(oldkey, pkey))
                 {
-                    DataRow findrow = tbl.Rows.Find(pkey);
-                    if (findrow != null)
+                    DataRow findrow = FindByKey(pkey);
+                    if (findrow != null && findrow != dr)
                     {
                         string[] formFieldNames = Helper.GetPrimayKeyDisplayedNames(tbl, config);
                         MessageBox.Show("Duplicate value for " + Helper.Concat(formFieldNames, "; "));
@@ -296,54 +317,65 @@ namespace Symetia
                     string row_name = grid.Rows[i].HeaderCell.Tag.ToString();
                     object cell_val = grid.Rows[i].Cells[0].Value;
 
-                    if (cell_val == null || cell_val == (object)string.Empty)
+                    // DBNull and any empty text, however it was made, are stored as NULL.
+                    if (cell_val == null || string.IsNullOrEmpty(cell_val.ToString()))
                         dr[row_name] = DBNull.Value;
                     else
                     {
-                        // The type of the value already stored in the row decides the parse. If
-                        // TryParse fails, the value becomes 0 or DateTime.MinValue. A stored
-                        // DBNull has type DBNull, so it falls to the default branch and the raw
-                        // cell value is stored.
-                        switch (dr[row_name].GetType().FullName)
+                        // The type of the field decides the parse, so a field stored as NULL is
+                        // parsed too. Text that does not parse keeps the dialog open, and an
+                        // edited row gets its stored values back. Other types store the raw cell
+                        // value.
+                        bool parsed = true;
+                        switch (tbl.Columns[row_name].DataType.FullName)
                         {
                             case "System.Int16":
                                 {
                                     short r = 0;
-                                    short.TryParse(cell_val.ToString(), out r);
+                                    parsed = short.TryParse(cell_val.ToString(), out r);
                                     dr[row_name] = r;
                                 }
                                 break;
                             case "System.Int32":
                                 {
                                     int r = 0;
-                                    int.TryParse(cell_val.ToString(), out r);
+                                    parsed = int.TryParse(cell_val.ToString(), out r);
                                     dr[row_name] = r;
                                 }
                                 break;
                             case "System.DateTime":
                                 {
                                     DateTime r;
-                                    DateTime.TryParse(cell_val.ToString(), out r);
+                                    parsed = DateTime.TryParse(cell_val.ToString(), out r);
                                     dr[row_name] = r;
                                 }
                                 break;
                             case "System.Decimal":
                                 {
                                     decimal r = 0;
-                                    decimal.TryParse(cell_val.ToString(), out r);
+                                    parsed = decimal.TryParse(cell_val.ToString(), out r);
                                     dr[row_name] = r;
                                 }
                                 break;
                             case "System.Double":
                                 {
                                     double r = 0;
-                                    double.TryParse(cell_val.ToString(), out r);
+                                    parsed = double.TryParse(cell_val.ToString(), out r);
                                     dr[row_name] = r;
                                 }
                                 break;
                             default:
                                 dr[row_name] = cell_val;
                                 break;
+                        }
+                        if (!parsed)
+                        {
+                            if (dr.RowState == DataRowState.Modified)
+                                dr.RejectChanges();
+                            grid.CurrentCell = grid.Rows[i].Cells[0];
+                            MessageBox.Show("Invalid value for " + grid.Rows[i].HeaderCell.Value);
+                            this.DialogResult = DialogResult.None;
+                            return;
                         }
                     }
                 }
@@ -356,21 +388,31 @@ namespace Symetia
                 ad.InsertCommand.Transaction = trans;
                 ad.DeleteCommand.Transaction = trans;
 
-                // In Add mode the row joins the table only now, so Update sends it as an insert.
-                if (this.dlgMode == DlgMode.Add)
-                    tbl.Rows.Add(dr);
-
                 try
                 {
+                    // In Add mode the row joins the table only now, so Update sends it as an
+                    // insert.
+                    if (this.dlgMode == DlgMode.Add)
+                        tbl.Rows.Add(dr);
                     ad.Update(tbl);
                     trans.Commit();
                 }
                 catch (Exception ex)
                 {
-                    // After a rollback the method returns before AcceptChanges, so the row changes
-                    // stay pending.
+                    // After a rollback the row is as it was before OK: an added row leaves the
+                    // table keeping its values, an edited row gets its stored values back. The
+                    // dialog stays open.
                     trans.Rollback();
+                    if (dr.RowState == DataRowState.Added)
+                    {
+                        object[] values = dr.ItemArray;
+                        tbl.Rows.Remove(dr);
+                        dr.ItemArray = values;
+                    }
+                    else if (dr.RowState == DataRowState.Modified)
+                        dr.RejectChanges();
                     MessageBox.Show(ex.Message);
+                    this.DialogResult = DialogResult.None;
                     return;
                 }
 
@@ -392,8 +434,8 @@ namespace Symetia
 
         private void SymetiaEditForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Asks for confirmation only when the last edited cell differs from the stored value
-            // and the dialog is not closing through OK.
+            // Asks for confirmation only when an edited cell differs from the stored value and
+            // the dialog is not closing through OK.
             if (cell_modif && this.DialogResult != DialogResult.OK)
             {
                 DialogResult dr = MessageBox.Show("Are you sure?", "Edit record", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
@@ -420,7 +462,7 @@ namespace Symetia
         /// <summary>
         /// The header turns bold (weight 600) while the cell differs from the stored value, and
         /// goes back to normal (400) when it matches. A null or empty cell counts as equal to an
-        /// empty stored value. cell_modif follows only the cell handled last.
+        /// empty stored value. cell_modif is set while any header is bold.
         /// </summary>
         private void CellEndEdit(int irow, int icol)
         {
@@ -460,6 +502,9 @@ namespace Symetia
                 cell_modif = false;
             }
             grid.Rows[irow].HeaderCell.Style.Font = new Font(font, LF.lfWeight == 600 ? FontStyle.Bold : FontStyle.Regular);
+            foreach (DataGridViewRow row in grid.Rows)
+                if (row.HeaderCell.Style.Font != null && row.HeaderCell.Style.Font.Bold)
+                    cell_modif = true;
         }
 
         private void grid_CellEnter(object sender, DataGridViewCellEventArgs e)
@@ -500,6 +545,7 @@ namespace Symetia
             e.Cancel = true;
         }
 
+        HashSet<string> formatErrors = new HashSet<string>();
         private void grid_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
             if (e.RowIndex < 0 || e.ColumnIndex < 0) return;
@@ -582,7 +628,9 @@ namespace Symetia
                     }
                     catch (Exception)
                     {
-                        MessageBox.Show("Error applying format " + fieldname);
+                        // Reported once per field, not at every repaint.
+                        if (formatErrors.Add(fieldname))
+                            MessageBox.Show("Error applying format " + fieldname);
                         e.Value = string.Empty;
                         e.FormattingApplied = false;
                     }
@@ -597,12 +645,14 @@ namespace Symetia
 
         private void grid_KeyDown(object sender, KeyEventArgs e)
         {
-            // Backspace clears the current cell. A calendar cell first gets DBNull. Then
-            // CellEndEdit runs so the header weight and the modified flag are updated.
+            // Backspace clears the current cell unless it is read-only: a calendar cell gets
+            // DBNull, any other cell empty text. Then CellEndEdit runs so the header weight and
+            // the modified flag are updated.
             if (e.KeyCode == Keys.Back)
             {
                 int irow = grid.CurrentCellAddress.Y;
                 int icol = grid.CurrentCellAddress.X;
+                if (grid.Rows[irow].Cells[icol].ReadOnly) return;
 
                 Type t = grid.Rows[irow].Cells[icol].GetType();
                 switch (t.FullName)
@@ -616,7 +666,6 @@ namespace Symetia
                         break;
                 }
 
-                grid.Rows[irow].Cells[icol].Value = string.Empty;
                 CellEndEdit(irow, icol);
             }
         }

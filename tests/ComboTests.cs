@@ -28,6 +28,8 @@ namespace Symetia.Tests
                 Assert.Equal(new object[] { "CJ", "IS" }, Items(cell));
                 cell.FillCombo(cn, "", "Persons", "City", "[DeptId] = 2", "");
                 Assert.Equal(new object[] { "IS" }, Items(cell));
+                cell.FillCombo(cn, "", "Persons", "DeptId", "", "");
+                Assert.Equal(new object[] { (short)1, (short)2 }, Items(cell));
                 cell.FillCombo(cn, "", "", "", "", "SELECT Code, Name FROM Cities");
                 Assert.Same(cell.valuesTbl, cell.DataSource);
                 Assert.Equal("Code", cell.ValueMember);
@@ -58,6 +60,7 @@ namespace Symetia.Tests
         {
             using (Fixture fx = new Fixture())
             {
+                fx.Execute("INSERT INTO Cities VALUES ('D''A', 'Dealu')");
                 fx.Open();
                 DataGridViewMultiColumnComboCell cell = new DataGridViewMultiColumnComboCell(
                     (OleDbConnection)typeof(SymetiaControl).GetField("cn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fx.Control),
@@ -77,6 +80,7 @@ namespace Symetia.Tests
                 using (Graphics g = Graphics.FromImage(bitmap))
                 {
                     var draw = typeof(ComboBox).GetMethod("OnDrawItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    draw.Invoke(combo, new object[] { new DrawItemEventArgs(g, grid.Font, new Rectangle(0, 0, 300, 20), 3, DrawItemState.None) });
                     draw.Invoke(combo, new object[] { new DrawItemEventArgs(g, grid.Font, new Rectangle(0, 0, 300, 20), 0, DrawItemState.None) });
                     draw.Invoke(combo, new object[] { new DrawItemEventArgs(g, grid.Font, new Rectangle(0, 20, 300, 20), 1, DrawItemState.None) });
                 }

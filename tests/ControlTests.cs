@@ -57,12 +57,18 @@ namespace Symetia.Tests
             using (Fixture fx = new Fixture())
             {
                 fx.Open();
-                using (Dialogs d = new Dialogs(Fill("DeptId", "1", "PersonNo", "5", "Name", "Dan", "BirthDate", "2001-02-03")))
+                fx.Execute("CREATE TRIGGER refuse BEFORE INSERT ON Persons WHEN new.Name = 'Bad' BEGIN SELECT RAISE(ABORT, 'Bad refused'); END");
+                fx.Control.grid.Sort(fx.Control.grid.Columns["Name"], System.ComponentModel.ListSortDirection.Descending);
+                using (Dialogs d = new Dialogs(Fill("PersonNo", "5", "Name", "Bad", "BirthDate", "2001-02-03"), f => Dialogs.Press(f, "OK"),
+                    Fill("DeptId", "1"), f => Dialogs.Press(f, "OK"), Fill("Name", "Dan")))
                 {
                     fx.Click("mnuAddRecord");
-                    Assert.Empty(d.Messages);
+                    Assert.Equal(2, d.Messages.Count);
+                    Assert.Contains("DeptId", d.Messages[0]);
+                    Assert.Contains("Bad refused", d.Messages[1]);
                 }
                 Assert.Equal("Dan 2001-02-03 00:00:00", string.Join(" ", fx.Query("SELECT Name, BirthDate || '' FROM Persons WHERE DeptId = 1 AND PersonNo = 5")[0]));
+                Assert.Equal(4, fx.Control.grid.Rows.Count);
                 Assert.Equal("Dan", fx.Control.grid.SelectedRows[0].Cells["Name"].Value);
             }
         }
@@ -79,9 +85,13 @@ namespace Symetia.Tests
             using (Fixture fx = new Fixture())
             {
                 fx.Open();
+                fx.Execute("CREATE TRIGGER refuse BEFORE UPDATE ON Persons WHEN new.Name = 'Bad' BEGIN SELECT RAISE(ABORT, 'Bad refused'); END");
                 Select(fx.Control, 0);
-                using (new Dialogs(Fill("Name", "Anna", "Salary", "4600.75")))
+                object shown = null;
+                using (new Dialogs(Fill("Name", "Bad"), f => Dialogs.Press(f, "OK"),
+                    f => { shown = fx.Control.grid.Rows[0].Cells["Name"].Value; Fill("Name", "Anna", "Salary", "4600.75")(f); }))
                     fx.Click("mnuEditRecord");
+                Assert.Equal("Ana", shown);
                 Assert.Equal("Anna 4600.75", string.Join(" ", fx.Query("SELECT Name, Salary FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0]));
             }
         }
@@ -100,6 +110,15 @@ namespace Symetia.Tests
                 }
                 Assert.Equal(2, fx.Control.grid.Rows.Count);
                 Assert.Empty(fx.Query("SELECT * FROM Persons WHERE DeptId = 1 AND PersonNo = 2"));
+
+                fx.Execute("CREATE TRIGGER keep BEFORE DELETE ON Persons BEGIN SELECT RAISE(ABORT, 'Kept'); END");
+                Select(fx.Control, 0);
+                using (Dialogs d = new Dialogs(f => Dialogs.Press(f, "Yes")))
+                {
+                    fx.Click("mnuDeleteRecord");
+                    Assert.Contains("Kept", d.Messages[1]);
+                }
+                Assert.Equal(2, fx.Control.grid.Rows.Count);
             }
         }
 

@@ -70,6 +70,16 @@ namespace Symetia.Tests
                 Assert.True(openAfterRequired);
                 Assert.Equal("Dup", fx.Query("SELECT Name FROM Persons WHERE DeptId = 2 AND PersonNo = 1")[0][0]);
                 Assert.Single(fx.Query("SELECT Name FROM Persons WHERE DeptId = 2 AND PersonNo = 3"));
+
+                // A hidden key field keeps the row's value in the search.
+                fx.Form.Dispose();
+                Configure(fx, c => c.getFieldRow("DeptId")["formVisible"] = false);
+                using (Dialogs d = new Dialogs(ControlTests.Fill("PersonNo", "2"), f => Dialogs.Press(f, "OK"), ControlTests.Fill("PersonNo", "1", "Name", "Anne")))
+                {
+                    Edit(fx, 0);
+                    Assert.Equal(new[] { "Duplicate value for DeptId; PersonNo" }, d.Messages);
+                }
+                Assert.Equal("Anne", fx.Query("SELECT Name FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0][0]);
             }
         }
 
@@ -79,9 +89,18 @@ namespace Symetia.Tests
             using (Fixture fx = new Fixture())
             {
                 fx.Open();
-                Edit(fx, 0, ControlTests.Fill("BirthDate", "2001-02-03", "Salary", "abc", "Rating", "1.5", "CNP", string.Empty));
-                object[] row = fx.Query("SELECT BirthDate || '', Salary, typeof(Rating), Rating, CNP FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0];
-                Assert.Equal(new object[] { "2001-02-03 00:00:00", 0m, "real", 1.5, DBNull.Value }, row);
+                using (Dialogs d = new Dialogs(
+                    ControlTests.Fill("PersonNo", "abc", "BirthDate", DBNull.Value, "Salary", "abc", "Rating", "1.5", "CNP", string.Empty),
+                    f => Dialogs.Press(f, "OK"),
+                    ControlTests.Fill("PersonNo", "1"),
+                    f => Dialogs.Press(f, "OK"),
+                    ControlTests.Fill("Salary", "4600.75")))
+                {
+                    Edit(fx, 0);
+                    Assert.Equal(new[] { "Invalid value for PersonNo", "Invalid value for Salary" }, d.Messages);
+                }
+                object[] row = fx.Query("SELECT BirthDate, Salary, typeof(Rating), Rating, CNP FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0];
+                Assert.Equal(new object[] { DBNull.Value, 4600.75m, "real", 1.5, DBNull.Value }, row);
             }
         }
 
@@ -102,6 +121,7 @@ namespace Symetia.Tests
                         Type(grid, "Name", "Ana");
                         restored = Row(grid, "Name").HeaderCell.Style.Font.Style;
                         Type(grid, "Name", "Anna");
+                        Type(grid, "CNP", "2850101123456");
                         Dialogs.Press(f, "Cancel");
                     },
                     f => Dialogs.Press(f, "No"),
@@ -196,6 +216,7 @@ namespace Symetia.Tests
                     c.getFieldRow("City")["formComboSQL"] = "SELECT Code, Name FROM Cities ORDER BY Name";
                     c.getFieldRow("BirthDate")["formControl"] = "Calendar";
                     c.getFieldRow("Active")["formControl"] = "Checkbox";
+                    c.getFieldRow("Rating")["formEditable"] = false;
                 });
                 Type[] types = null;
                 object city = null;
@@ -212,14 +233,17 @@ namespace Symetia.Tests
                     grid.BeginEdit(true);
                     ((DateTimePicker)grid.EditingControl).Value = new DateTime(2003, 4, 5);
                     grid.EndEdit();
-                    grid.CurrentCell = Row(grid, "CNP").Cells[0];
-                    typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                        .Invoke(grid, new object[] { new KeyEventArgs(Keys.Back) });
+                    foreach (string field in new[] { "CNP", "Rating" })
+                    {
+                        grid.CurrentCell = Row(grid, field).Cells[0];
+                        typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                            .Invoke(grid, new object[] { new KeyEventArgs(Keys.Back) });
+                    }
                     Dialogs.Find<Button>(f, "ok").PerformClick();
                 });
                 Assert.Equal(new[] { typeof(DataGridViewMultiColumnComboCell), typeof(CalendarCell), typeof(ComponentFactory.Krypton.Toolkit.KryptonDataGridViewCheckBoxCell), typeof(DataGridViewImageCell), typeof(DataGridViewTextBoxCell) }, types);
                 Assert.Equal("CJ", city);
-                Assert.Equal(new object[] { "2003-04-05 00:00:00", DBNull.Value, "CJ" }, fx.Query("SELECT BirthDate || '', CNP, City FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0]);
+                Assert.Equal(new object[] { "2003-04-05 00:00:00", DBNull.Value, "CJ", 4.5 }, fx.Query("SELECT BirthDate || '', CNP, City, Rating FROM Persons WHERE DeptId = 1 AND PersonNo = 1")[0]);
             }
         }
 
