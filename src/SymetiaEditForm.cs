@@ -131,13 +131,13 @@ namespace Symetia
                     switch (formControl)
                     {
                         case "Combo":
-                            string comboSQL = row["formComboElem"].ToString();
+                            string comboElem = row["formComboElem"].ToString();
                             string tableName = row["formComboTableName"].ToString();
                             string field = row["formComboField"].ToString();
                             string where = row["formComboWhere"].ToString();
                             string SQL = row["formComboSQL"].ToString();
                             DataGridViewMultiColumnComboCell cb = new DataGridViewMultiColumnComboCell(ad.SelectCommand.Connection,
-                                comboSQL, tableName, field, where, SQL);
+                                comboElem, tableName, field, where, SQL);
                             cb.DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing;
                             Color colorA = config.getGridAlternateColor();
                             if (colorA != Color.White) cb.AlternateColor = colorA;
@@ -438,8 +438,8 @@ namespace Symetia
             // the dialog is not closing through OK.
             if (cell_modif && this.DialogResult != DialogResult.OK)
             {
-                DialogResult dr = MessageBox.Show("Are you sure?", "Edit record", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                if (dr == DialogResult.No)
+                DialogResult res = MessageBox.Show("Are you sure?", "Edit record", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                if (res == DialogResult.No)
                 {
                     this.DialogResult = DialogResult.None;
                     e.Cancel = true;
@@ -541,7 +541,6 @@ namespace Symetia
 
         private void grid_DataError(object sender, DataGridViewDataErrorEventArgs e)
         {
-            string ctx = e.Context.ToString();
             e.Cancel = true;
         }
 
@@ -735,7 +734,7 @@ namespace Symetia
                 {
 
                     // Proceed with the drag and drop, passing in the list item.                    
-                    DragDropEffects dropEffect = this.DoDragDrop(
+                    this.DoDragDrop(
                     grid.Rows[rowIndexFromMouseDown],
                     DragDropEffects.Move);
                 }
@@ -753,7 +752,7 @@ namespace Symetia
             base.Dispose(disposing);
         }
 
-        #region Vs fella
+        #region Windows Form Designer generated code
 
         private void InitializeComponent()
         {
