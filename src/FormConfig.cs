@@ -106,14 +106,13 @@ namespace Symetia
                 {
                     if (item.Contains("'"))
                     {
-                        string item2 = item.Replace("'", "");
-                        tbl.Rows.Add(item2);
+                        tbl.Rows.Add(item.Replace("'", ""));
                     }
                     else
                     {
-                        long item2 = 0;
-                        long.TryParse(item, out item2);
-                        tbl.Rows.Add(item2);
+                        long number = 0;
+                        long.TryParse(item, out number);
+                        tbl.Rows.Add(number);
                     }
                 }                
                 // The column was created without a type, so it holds strings and the numbers
@@ -155,8 +154,7 @@ namespace Symetia
                 else
                     foreach (DataRow dr in valuesTbl.Rows)
                     {
-                        object item = dr[0];
-                        this.Items.Add(item);
+                        this.Items.Add(dr[0]);
                     }
             }
         }
@@ -295,8 +293,7 @@ namespace Symetia
             float maxWidht = 0;
             foreach (var item in this.Items)
             {
-                object item2 = item;
-                string itemText = this.GetItemText(item2);
+                string itemText = this.GetItemText(item);
                 DataRow[] drs = Array.FindAll(valuesTbl.Select(), r => r[joinFieldName].ToString() == itemText);
                 if (drs.Length > 0)
                 {                    
@@ -315,7 +312,7 @@ namespace Symetia
 
             maxWidht += 15 * 2;//2 spatii
 
-            int finalWidth = (int)decimal.Round((decimal)(float)maxWidht, 0);
+            int finalWidth = (int)decimal.Round((decimal)maxWidht, 0);
             if (finalWidth > (Screen.GetWorkingArea(this).Width))
                 finalWidth = (Screen.GetWorkingArea(this).Width);
             if (finalWidth > DropDownWidth)
@@ -336,8 +333,7 @@ namespace Symetia
             this.DropDownWidth = MaxTextWidht(e);
 
             SolidBrush brush = new SolidBrush(SystemColors.ControlText);
-            Rectangle rect = new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height);
-            string filterField = this.joinFieldName;
+            Rectangle rect = e.Bounds;
             object item = this.Items[e.Index];
             string itemText = this.GetItemText(item);
             SolidBrush rowBackground = new SolidBrush(Color.White);
@@ -353,7 +349,7 @@ namespace Symetia
                 int alignColumnSize = lineWidth + 1;
                 int nextSize = 10;
 
-                DataRow[] drs = Array.FindAll(valuesTbl.Select(), r => r[filterField].ToString() == itemText);
+                DataRow[] drs = Array.FindAll(valuesTbl.Select(), r => r[joinFieldName].ToString() == itemText);
 
                 //back
                 SolidBrush selectedRowBackground = new SolidBrush(SystemColors.Highlight);
@@ -394,10 +390,10 @@ namespace Symetia
                     RectangleF line = new RectangleF(crtX + alignColumnSize, rect.Y, (int)fontSize.Width + 1 /*siguranta random*/, rect.Height);
                     if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
-                        SolidBrush rowBackground2 = new SolidBrush(SystemColors.HighlightText);
+                        SolidBrush selectedRowText = new SolidBrush(SystemColors.HighlightText);
                         e.Graphics.FillRectangle(selectedRowBackground, crtX + alignColumnSize, rect.Y, fixedAlignColumnSize, fontSize.Height);
-                        e.Graphics.DrawString(text, font, rowBackground2, line);
-                        rowBackground2.Dispose();
+                        e.Graphics.DrawString(text, font, selectedRowText, line);
+                        selectedRowText.Dispose();
                     }
                     else
                     {
@@ -430,10 +426,10 @@ namespace Symetia
         }
         private bool NrImpar(int Nr)
         {
-            bool EstePar = true;
+            bool EsteImpar = true;
             if (NrPar(Nr) == true)
-                EstePar = false;
-            return EstePar;
+                EsteImpar = false;
+            return EsteImpar;
         }
 
         protected override void WndProc(ref System.Windows.Forms.Message m)
