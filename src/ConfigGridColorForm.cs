@@ -17,11 +17,11 @@ namespace Symetia
         /// Cleared while the picker writes the text, so TextChanged doesn't feed the value back
         /// into SelectedColor.
         /// </summary>
-        bool sw = true;
+        bool applyText = true;
 
         private void tbColor_TextChanged(object sender, EventArgs e)
         {
-            if (!sw) return;
+            if (!applyText) return;
 
             int color = 0;
             // Empty, non-numeric or out-of-range text leaves 0, which is transparent black.
@@ -32,11 +32,11 @@ namespace Symetia
 
         private void btnColor_SelectedColorChanged(object sender, ColorEventArgs e)
         {
-            sw = false;
+            applyText = false;
             // ToArgb is signed, so opaque colours show as negative numbers, e.g. opaque black is
             // -16777216.
             tbColor.Text = e.Color.ToArgb().ToString();
-            sw = true;
+            applyText = true;
         }
 
         private KryptonManager kryptonManager;

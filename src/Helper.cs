@@ -83,7 +83,6 @@ namespace Symetia
             return result;
         }
 
-        #region Connection with DB
         public static void GridRowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
         {
             DataGridView grid = sender as DataGridView;
@@ -103,6 +102,7 @@ namespace Symetia
             e.Graphics.DrawString(rowIdx, grid.Font, brush, e.RowBounds.Location.X + 15, e.RowBounds.Location.Y + ((e.RowBounds.Height - x.Height) / 2));
         }
 
+        #region Connection with DB
         /// <summary>
         /// Brackets are removed because the schema filter needs the bare table name. Column 3 of
         /// the schema rows holds the key column name. Returns null if the connection is missing or
@@ -110,7 +110,7 @@ namespace Symetia
         /// </summary>
         public static string[] GetPrimaryKeys(OleDbConnection cn, string strTableName)
         {
-            if ((cn == null) || ((cn != null) && (cn.State == ConnectionState.Closed)))
+            if ((cn == null) || (cn.State == ConnectionState.Closed))
             {
                 MessageBox.Show("GetPrimaryKeys - connection is closed");
                 return null;

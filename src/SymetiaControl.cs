@@ -363,7 +363,6 @@ namespace Symetia
         private void grid_MouseDoubleClick(object sender, MouseEventArgs e)
         {
             DataGridView dgv = sender as DataGridView;
-            Point point = PointToClient(Control.MousePosition);
             // The hit test uses grid coordinates from the event. Clicks on headers or empty space
             // give -1 and do not open the editor.
             Int32 rowIndex = dgv.HitTest(e.X, e.Y).RowIndex;
